@@ -1,0 +1,10 @@
+namespace InfoGeoApp.ViewModels
+{
+    public class AboutViewModel : BaseViewModel
+    {
+        public AboutViewModel()
+        {
+            Title = "Sobre";
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace InfoGeoApp.Services
+{
+    public interface IDownloadFiscalWS
+    {
+        int ImportaFiscaisAtivosRS();
+    }
+}

@@ -1,0 +1,7 @@
+namespace InfoGeoApp.Services
+{
+    public interface IUploadVisitaWS
+    {
+        string UploadVisitaWebService();
+    }
+}
