@@ -61,14 +61,14 @@ namespace InfoGeoApp.Views
                     await ExitPopup();
                     await CallPopupDone();
                     TesteBtn();
-                    _ = visitaPage.AddNewVisita_ClickedAsync(sender, e);
+                    visitaPage.AddNewVisita_ClickedAsync(sender, e);
                     return;
                 }
                 else if (status != "Visitas enviadas.")
                 {
                     await ExitPopup();
                     await DisplayAlert("Aviso:", "\n" + status, "Ok");
-                    _ = visitaPage.AddNewVisita_ClickedAsync(sender, e);
+                    visitaPage.AddNewVisita_ClickedAsync(sender, e);
                 }
             }
 

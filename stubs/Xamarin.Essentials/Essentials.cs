@@ -1,0 +1,33 @@
+// Stand-in for Xamarin.Essentials (not served here): the GPS answers the position in INFOGEO_GPS ("lat,long"),
+// else a fixed point in Porto Alegre, RS.
+using System;
+using System.Globalization;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public class Location
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+
+    public static class Geolocation
+    {
+        public static Task<Location> GetLastKnownLocationAsync()
+        {
+            var position = (Environment.GetEnvironmentVariable("INFOGEO_GPS") ?? "-30.0277,-51.2287").Split(',');
+            return Task.FromResult(new Location
+            {
+                Latitude = double.Parse(position[0], CultureInfo.InvariantCulture),
+                Longitude = double.Parse(position[1], CultureInfo.InvariantCulture)
+            });
+        }
+    }
+
+    public class FeatureNotSupportedException : NotSupportedException { }
+
+    public class FeatureNotEnabledException : InvalidOperationException { }
+
+    public class PermissionException : UnauthorizedAccessException { }
+}
