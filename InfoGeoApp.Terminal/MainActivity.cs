@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using InfoGeoApp.Data;
 using Plugin.Settings;
 using Xamarin.Forms.Platform.Terminal;
 
 namespace InfoGeoApp.Terminal
 {
     // Does what the Android head's MainActivity does: places the database and the settings in the app's
-    // data folder (INFOGEO_DATA, else ./dados), creates App and hands it to the platform, here the terminal.
+    // data folder (INFOGEO_DATA, else ./dados), creates the database where it is missing, creates App and hands it to the platform, here the terminal.
     public static class MainActivity
     {
         public static void Main()
@@ -15,6 +16,7 @@ namespace InfoGeoApp.Terminal
             Directory.CreateDirectory(pasta);
             CrossSettings.FilePath = Path.Combine(pasta, "settings.txt");
             App.DatabaseLocation = Path.Combine(pasta, "InfoGeo.db3");
+            BancoDeDados.Criar(App.DatabaseLocation);
 
             using (var host = new TerminalHost(() => new App(), Console.Out))
             {

@@ -26,7 +26,12 @@ namespace Xamarin.Forms.Platform.Terminal
         {
             readonly TerminalHost host;
             public UiContext(TerminalHost host) { this.host = host; }
-            public override void Post(SendOrPostCallback callback, object state) => host.queue.Add(() => callback(state));
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                if (!host.queue.IsAddingCompleted)
+                    host.queue.Add(() => callback(state));
+            }
+
             public override void Send(SendOrPostCallback callback, object state) => host.Invoke(() => { callback(state); return 0; });
             public override SynchronizationContext CreateCopy() => this;
         }
@@ -185,19 +190,19 @@ namespace Xamarin.Forms.Platform.Terminal
             foreach (var tabs in Pages().OfType<TabbedPage>())
                 screen.AppendLine("abas: " + string.Join(" | ", tabs.Children.Select(p => p == tabs.CurrentPage ? "[" + p.Title + "]" : p.Title)));
             screen.AppendLine($"== {leaf.Title ?? "InfoGeo"} ==" + string.Concat(leaf.ToolbarItems.Select(t => "  (" + (t.Text ?? t.IconImageSource?.ToString()) + ")")));
-            foreach (var element in Visible(leaf))
-                Render(screen, element, "  ");
+            Render(screen, leaf, "  ");
             foreach (var popup in PopupNavigation.Instance.PopupStack)
             {
                 screen.AppendLine("-- popup --");
-                foreach (var element in Visible(popup))
-                    Render(screen, element, "  ");
+                Render(screen, popup, "  ");
             }
             return screen.ToString().TrimEnd();
         }
 
         static void Render(StringBuilder screen, Element element, string indent)
         {
+            if (element is VisualElement view && !view.IsVisible)
+                return;
             switch (element)
             {
                 case Label label when (label.Text ?? label.FormattedText?.ToString()) is string text && text.Trim() != "":
@@ -222,11 +227,25 @@ namespace Xamarin.Forms.Platform.Terminal
                         var cell = list.ItemTemplate?.CreateContent() as Element;
                         if (cell != null)
                             cell.BindingContext = item;
-                        var text = cell == null ? item.ToString() : string.Join(" | ", Visible(cell).OfType<Label>().Select(l => l.Text));
-                        screen.AppendLine($"{indent}{list.StyleId} {++n}. {text}");
+                        screen.AppendLine($"{indent}{list.StyleId} {++n}. " + (cell == null ? item.ToString() : OneLine(cell, " | ")));
                     }
                     break;
+                case StackLayout stack when stack.Orientation == StackOrientation.Horizontal:
+                    screen.AppendLine(indent + OneLine(stack, " "));
+                    break;
+                default:
+                    foreach (var child in element.LogicalChildren.ToList())
+                        Render(screen, child, indent);
+                    break;
             }
+        }
+
+        static string OneLine(Element element, string separator)
+        {
+            var lines = new StringBuilder();
+            foreach (var child in element.LogicalChildren.ToList())
+                Render(lines, child, "");
+            return string.Join(separator, lines.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         static long ReadLength(StreamImageSource source)

@@ -127,7 +127,12 @@ namespace Xamarin.Forms
         public override IEnumerable<Element> LogicalChildren => Children;
     }
 
-    public class StackLayout : Layout { }
+    public enum StackOrientation { Vertical, Horizontal }
+
+    public class StackLayout : Layout
+    {
+        public StackOrientation Orientation { get; set; }
+    }
 
     public class Grid : Layout { }
 

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using InfoGeoApp.Data;
+using InfoGeoApp.Models;
 using Plugin.Settings;
+using SQLite;
 using Xamarin.Forms.Platform.Terminal;
 using Xunit;
 
@@ -19,6 +22,7 @@ namespace InfoGeoApp.Tests
         {
             CrossSettings.FilePath = Path.Combine(pasta, "settings.txt");
             App.DatabaseLocation = Path.Combine(pasta, "InfoGeo.db3");
+            BancoDeDados.Criar(App.DatabaseLocation);
             Iniciar();
         }
 
@@ -32,6 +36,21 @@ namespace InfoGeoApp.Tests
 
         protected string Entrar(string matricula, string senha) =>
             Executar("type usernameEntry " + matricula, "type passwordEntry " + senha, "tap Login", "show");
+
+        // Põe um fiscal na tabela Fiscal como a importação faz, e entra com ele.
+        protected string EntrarComoFiscal()
+        {
+            using (var conn = new SQLiteConnection(App.DatabaseLocation))
+            {
+                conn.CreateTable<Fiscal>();
+                conn.InsertOrReplace(new Fiscal { Id_fiscal = 1234, Usuario_fiscal = "1234", Senha_fiscal = "abc" });
+            }
+            return Entrar("1234", "abc");
+        }
+
+        protected string IncluirVisita(string cep, string numero) =>
+            Executar("type CepEntry " + cep, "tap Buscar", "type NumeroEntry " + numero, "type ComplEntry fundos",
+                "type ObsEntry portão azul", "tap Incluir", "answer Ok", "show");
 
         protected static string Hoje => DateTime.Now.ToShortDateString();
 
