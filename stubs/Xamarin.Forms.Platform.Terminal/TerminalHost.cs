@@ -230,7 +230,7 @@ namespace Xamarin.Forms.Platform.Terminal
                         screen.AppendLine($"{indent}{list.StyleId} {++n}. " + (cell == null ? item.ToString() : OneLine(cell, " | ")));
                     }
                     break;
-                case StackLayout stack when stack.Orientation == StackOrientation.Horizontal:
+                case StackLayout stack when stack.Orientation == StackOrientation.Horizontal && !stack.Children.Any(c => c is Layout):
                     screen.AppendLine(indent + OneLine(stack, " "));
                     break;
                 default:

@@ -18,7 +18,7 @@ namespace InfoGeoApp.Tests
         {
             var tela = Entrar("admin", Hoje);
 
-            Assert.Contains("abas: [Visita] | Sobre", tela);
+            Assert.Contains("abas: [Visita] | Histórico | Sobre", tela);
             Assert.Contains("[Buscar] desabilitado", tela);
         }
 

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using InfoGeoApp.Models;
 using InfoGeoApp.Views;
 using System.Collections.ObjectModel;
+using SQLite;
 
 namespace InfoGeoApp.ViewModels
 {
@@ -32,9 +33,12 @@ namespace InfoGeoApp.ViewModels
             try
             {
                 Visitas.Clear();
-                foreach (var item in Visitas)
+                using (var conn = new SQLiteConnection(App.DatabaseLocation))
                 {
-                    Visitas.Add(item);
+                    foreach (var item in conn.Table<Visita>())
+                    {
+                        Visitas.Add(item);
+                    }
                 }
             }
             catch (Exception ex)
