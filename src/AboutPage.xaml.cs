@@ -81,7 +81,7 @@ namespace InfoGeoApp.Views
             try
             {
                 Ping myPing = new Ping();
-                String host = "google.com";
+                String host = new Uri(App.EnderecoWebService).Host;
                 byte[] buffer = new byte[32];
                 int timeout = 1000;
                 PingOptions pingOptions = new PingOptions();

@@ -7,6 +7,7 @@ namespace InfoGeoApp
     {
         public static string DatabaseLocation = string.Empty;
         public static bool IsUserLoggedIn;
+        public static string EnderecoWebService = "http://127.0.0.1:5080/";
 
         public App()
         {

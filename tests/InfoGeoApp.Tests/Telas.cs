@@ -54,7 +54,16 @@ namespace InfoGeoApp.Tests
 
         protected static string Hoje => DateTime.Now.ToShortDateString();
 
-        public void Dispose()
+        // Espera o que o app faz fora da thread da tela (a importação dos fiscais).
+        protected static bool Esperar(Func<bool> condicao)
+        {
+            for (var i = 0; i < 100; i++, System.Threading.Thread.Sleep(100))
+                if (condicao())
+                    return true;
+            return false;
+        }
+
+        public virtual void Dispose()
         {
             host.Dispose();
             Directory.Delete(pasta, true);
