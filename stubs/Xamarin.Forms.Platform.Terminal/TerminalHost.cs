@@ -101,44 +101,51 @@ namespace Xamarin.Forms.Platform.Terminal
             var words = line.Trim().Split(new[] { ' ' }, 3);
             var name = words.Length > 1 ? words[1] : "";
             var rest = words.Length > 2 ? words[2] : "";
-            switch (words[0])
+            try
             {
-                case "show":
-                    Write(Invoke(Show));
-                    break;
-                case "type":
-                    var input = WaitFor(name, () => Visible().OfType<InputView>().FirstOrDefault(v => v.StyleId == name));
-                    Invoke(() => input == null ? null : input.Text = rest);
-                    break;
-                case "tap":
-                    var what = line.Trim().Substring(4);
-                    var button = WaitFor(what, () => (Element)Visible().OfType<Button>().FirstOrDefault(b => b.IsEnabled && (b.Text == what || b.StyleId == what))
-                        ?? Leaf(Application.Current.MainPage).ToolbarItems.FirstOrDefault(t => t.IconImageSource?.ToString() == what || t.Text == what));
-                    Invoke(() => { (button as Button)?.SendClicked(); (button as ToolbarItem)?.SendClicked(); return 0; });
-                    break;
-                case "pick":
-                    var list = WaitFor(name, () => Visible().OfType<ListView>().FirstOrDefault(v => v.StyleId == name));
-                    Invoke(() => list == null ? null : list.SelectedItem = list.ItemsSource.Cast<object>().ElementAtOrDefault(int.Parse(rest) - 1));
-                    break;
-                case "tab":
-                    var title = line.Trim().Substring(4);
-                    Invoke(() => Pages().OfType<TabbedPage>().LastOrDefault() is TabbedPage tabs
-                        ? tabs.CurrentPage = tabs.Children.FirstOrDefault(p => p.Title == title) ?? tabs.CurrentPage : null);
-                    break;
-                case "back":
-                    Invoke(() => Pages().OfType<NavigationPage>().LastOrDefault(n => n.NavigationStack.Count > 1)?.PopAsync());
-                    break;
-                case "answer":
-                    var answer = line.Trim().Substring(7);
-                    var alert = WaitFor(answer, () => { lock (Alert.Open) return Alert.Open.FirstOrDefault(a => a.Accept == answer || a.Cancel == answer); });
-                    Invoke(() => { alert?.Answer(answer); return 0; });
-                    break;
-                case "wait":
-                    Thread.Sleep(TimeSpan.FromSeconds(double.Parse(name, System.Globalization.CultureInfo.InvariantCulture)));
-                    break;
-                default:
-                    Write("comando desconhecido: " + line);
-                    break;
+                switch (words[0])
+                {
+                    case "show":
+                        Write(Invoke(Show));
+                        break;
+                    case "type":
+                        var input = WaitFor(name, () => Visible().OfType<InputView>().FirstOrDefault(v => v.StyleId == name));
+                        Invoke(() => input == null ? null : input.Text = rest);
+                        break;
+                    case "tap":
+                        var what = line.Trim().Substring(4);
+                        var button = WaitFor(what, () => (Element)Visible().OfType<Button>().FirstOrDefault(b => b.IsEnabled && (b.Text == what || b.StyleId == what))
+                            ?? Leaf(Application.Current.MainPage).ToolbarItems.FirstOrDefault(t => t.IconImageSource?.ToString() == what || t.Text == what));
+                        Invoke(() => { (button as Button)?.SendClicked(); (button as ToolbarItem)?.SendClicked(); return 0; });
+                        break;
+                    case "pick":
+                        var list = WaitFor(name, () => Visible().OfType<ListView>().FirstOrDefault(v => v.StyleId == name));
+                        Invoke(() => list == null ? null : list.SelectedItem = list.ItemsSource.Cast<object>().ElementAtOrDefault(int.Parse(rest) - 1));
+                        break;
+                    case "tab":
+                        var title = line.Trim().Substring(4);
+                        Invoke(() => Pages().OfType<TabbedPage>().LastOrDefault() is TabbedPage tabs
+                            ? tabs.CurrentPage = tabs.Children.FirstOrDefault(p => p.Title == title) ?? tabs.CurrentPage : null);
+                        break;
+                    case "back":
+                        Invoke(() => Pages().OfType<NavigationPage>().LastOrDefault(n => n.NavigationStack.Count > 1)?.PopAsync());
+                        break;
+                    case "answer":
+                        var answer = line.Trim().Substring(7);
+                        var alert = WaitFor(answer, () => { lock (Alert.Open) return Alert.Open.FirstOrDefault(a => a.Accept == answer || a.Cancel == answer); });
+                        Invoke(() => { alert?.Answer(answer); return 0; });
+                        break;
+                    case "wait":
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(name, System.Globalization.CultureInfo.InvariantCulture)));
+                        break;
+                    default:
+                        Write("comando desconhecido: " + line);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Write("erro: " + (e.InnerException ?? e).Message);
             }
             Invoke(() => 0);
             lock (output)
