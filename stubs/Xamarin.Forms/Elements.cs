@@ -113,8 +113,7 @@ namespace Xamarin.Forms
         public bool IsEnabled { get; set; } = true;
         public Color BackgroundColor { get; set; }
         public double HeightRequest { get; set; }
-        public bool IsFocused { get; private set; }
-        public bool Focus() => IsFocused = true;
+        public bool Focus() => true;
     }
 
     public class View : VisualElement { }
