@@ -86,7 +86,7 @@ namespace InfoGeoApp.Views
                 int timeout = 1000;
                 PingOptions pingOptions = new PingOptions();
                 PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
-                return true;
+                return reply.Status == IPStatus.Success;
             }
             catch (Exception)
             {

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials (not served here): the GPS answers the position in INFOGEO_GPS ("lat,long"),
-// else a fixed point in Porto Alegre, RS.
+// none when it is "nenhuma", else a fixed point in Porto Alegre, RS.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -16,7 +16,10 @@ namespace Xamarin.Essentials
     {
         public static Task<Location> GetLastKnownLocationAsync()
         {
-            var position = (Environment.GetEnvironmentVariable("INFOGEO_GPS") ?? "-30.0277,-51.2287").Split(',');
+            var gps = Environment.GetEnvironmentVariable("INFOGEO_GPS") ?? "-30.0277,-51.2287";
+            if (gps == "nenhuma")
+                return Task.FromResult<Location>(null);
+            var position = gps.Split(',');
             return Task.FromResult(new Location
             {
                 Latitude = double.Parse(position[0], CultureInfo.InvariantCulture),

@@ -38,6 +38,7 @@ namespace InfoGeoApp.Tests
         [Fact]
         public void BuscaPorMunicipioERua_IgnoraAcentosEAbreOEndereco()
         {
+            Assert.DoesNotContain("erro:", Executar("type MuncipioSearchBar por"));
             Executar("wait 4");
             Assert.Contains("SuggestionList 1. Porto Alegre", Executar("type MuncipioSearchBar port", "show"));
 
@@ -68,6 +69,20 @@ namespace InfoGeoApp.Tests
                 Assert.Equal(DateTime.Today, visita.DataHora.Date);
             }
             Assert.Contains("cor #32CD32", Executar("tab Sobre", "show"));
+        }
+
+        [Fact]
+        public void Incluir_SemPosicaoConhecida_SalvaAVisita()
+        {
+            Environment.SetEnvironmentVariable("INFOGEO_GPS", "nenhuma");
+            try
+            {
+                Assert.Contains("Formulário salvo com sucesso.", IncluirVisita("90020007", "120"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("INFOGEO_GPS", null);
+            }
         }
 
         [Fact]

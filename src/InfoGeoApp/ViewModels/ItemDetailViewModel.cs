@@ -9,7 +9,7 @@ namespace InfoGeoApp.ViewModels
         public ItemDetailViewModel(Visita visita= null)
         {
             Title = "Voltar";
-            
+            Visita = visita;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace InfoGeoApp.Views
     {
         public static AboutPage aboutPage;
         public int visitaCEP;
-        private List<string> municipios;
+        private List<string> municipios = new List<string>();
         public int codCidade;
 
         public VisitaPage()
@@ -155,8 +155,8 @@ namespace InfoGeoApp.Views
             (sender as Button).IsEnabled = false;
 
             FillEntrys();
-            string Latitude = "";
-            string Longitude = "";
+            string Latitude = "0";
+            string Longitude = "0";
 
             try
             {
