@@ -18,19 +18,18 @@ namespace Rg.Plugins.Popup.Services
         public static PopupNavigation Instance { get; } = new PopupNavigation();
         public IReadOnlyList<PopupPage> PopupStack => popupStack;
 
-        public Task<PopupPage> PushAsync(PopupPage page, bool animate = true)
+        public Task PushAsync(PopupPage page, bool animate = true)
         {
             popupStack.Add(page);
-            return Task.FromResult(page);
+            return Task.CompletedTask;
         }
 
-        public Task<PopupPage> PopAsync(bool animate = true)
+        public Task PopAsync(bool animate = true)
         {
             if (popupStack.Count == 0)
                 throw new InvalidOperationException("No Page in PopupStack");
-            var page = popupStack[popupStack.Count - 1];
-            popupStack.Remove(page);
-            return Task.FromResult(page);
+            popupStack.RemoveAt(popupStack.Count - 1);
+            return Task.CompletedTask;
         }
     }
 }

@@ -131,7 +131,7 @@ namespace InfoGeoApp.Views
         {
             try
             {
-                _ = await PopupNavigation.Instance.PopAsync(true);
+                await PopupNavigation.Instance.PopAsync(true);
             }
             catch (Exception)
             { }
@@ -140,14 +140,14 @@ namespace InfoGeoApp.Views
 
         public async Task CallPopup()
         {
-            _ = await PopupNavigation.Instance.PushAsync(new PopupView(), true);
+            await PopupNavigation.Instance.PushAsync(new PopupView(), true);
         }
 
         public async Task CallPopupDone()
         {
-            _ = await PopupNavigation.Instance.PushAsync(new PopupDonePage(), true);
+            await PopupNavigation.Instance.PushAsync(new PopupDonePage(), true);
             await Task.Delay(2000);
-            _ = await PopupNavigation.Instance.PopAsync(true);
+            await PopupNavigation.Instance.PopAsync(true);
         }
 
         async void OnLogoutButtonClicked(object sender, EventArgs e)
@@ -157,7 +157,7 @@ namespace InfoGeoApp.Views
                 App.IsUserLoggedIn = false;
                 Application.Current.MainPage = new NavigationPage(new LoginPage());
                 Navigation.InsertPageBefore(new LoginPage(), this);
-                _ = await Navigation.PopAsync();
+                await Navigation.PopAsync();
             }
         }
     }
