@@ -13,11 +13,6 @@ namespace InfoGeoApp.Services
         public MockDataStore()
         {
             visitas = new List<Visita>();
-            var mockItems = new List<Visita>();
-            foreach (var item in visitas)
-            {
-                visitas.Add(item);
-            }
         }
 
         public async Task<bool> AddVisitaAsync(Visita visita)

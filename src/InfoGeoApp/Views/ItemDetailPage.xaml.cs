@@ -94,11 +94,9 @@ namespace InfoGeoApp.Views
                 {
                     var idLocalPrestacao = Convert.ToInt32(IdDetail.Text);
 
-                    var updateLocalPrestacao = new Visita();
-
                     using (var conn = new SQLiteConnection(App.DatabaseLocation))
                     {
-                        updateLocalPrestacao = conn.Get<Visita>(idLocalPrestacao);
+                        var updateLocalPrestacao = conn.Get<Visita>(idLocalPrestacao);
 
                         updateLocalPrestacao.Id = idLocalPrestacao;
                         updateLocalPrestacao.Complemento = CompDetail.Text;
@@ -146,12 +144,11 @@ namespace InfoGeoApp.Views
             var file = await CrossMedia.Current.TakePhotoAsync(
                 new StoreCameraMediaOptions()
                 {
-                    Directory = $"{diretorio}",
+                    Directory = diretorio,
                     Name = "foto.jpg",
                     AllowCropping = true,
                     CompressionQuality = 50,
                     PhotoSize = PhotoSize.Medium
-                        ,
                 });
 
             if (file == null)

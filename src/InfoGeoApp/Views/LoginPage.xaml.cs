@@ -119,7 +119,7 @@ namespace InfoGeoApp.Views
                 {
                     var matricula_usuario = conn.Table<Fiscal>().Where(x => x.Id_fiscal == matricula).First();
 
-                    if (matricula_usuario.Usuario_fiscal == matricula.ToString() && matricula_usuario.Senha_fiscal == senha.ToString())
+                    if (matricula_usuario.Usuario_fiscal == matricula.ToString() && matricula_usuario.Senha_fiscal == senha)
                     {
                         return true;
                     }

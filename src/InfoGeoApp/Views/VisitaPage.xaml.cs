@@ -133,7 +133,7 @@ namespace InfoGeoApp.Views
                         //Loop para fazer filtro
                         foreach (var item in query)
                         {
-                            if (RemoveDiacritics(item.LOGNMEOFI.ToString().ToLower()).Contains(sqlString))
+                            if (RemoveDiacritics(item.LOGNMEOFI.ToLower()).Contains(sqlString))
                                 listRuas.Add(item);
                         }
 
@@ -192,10 +192,10 @@ namespace InfoGeoApp.Views
 
             try
             {
-                var input = new Models.Visita()
+                var input = new Visita()
                 {
                     DataHora = today,
-                    Cep = Convert.ToInt32(visitaCEP),
+                    Cep = visitaCEP,
                     Logradouro = LogradouroEntry.Text,
                     Cidade = CidadeEntry.Text,
                     Endereco = EnderecoEntry.Text,
