@@ -92,26 +92,26 @@ namespace InfoGeoApp.Views
             {
                 if (await DisplayAlert("Atenção", "Tem certeza que deseja alterar as informações?", "Ok", "Cancelar"))
                 {
-                    var idLocalPrestacao = Convert.ToInt32(IdDetail.Text);
+                    var idVisita = Convert.ToInt32(IdDetail.Text);
 
                     using (var conn = new SQLiteConnection(App.DatabaseLocation))
                     {
-                        var updateLocalPrestacao = conn.Get<Visita>(idLocalPrestacao);
+                        var visitaAlterada = conn.Get<Visita>(idVisita);
 
-                        updateLocalPrestacao.Id = idLocalPrestacao;
-                        updateLocalPrestacao.Complemento = CompDetail.Text;
-                        updateLocalPrestacao.Observacao = ObsDetail.Text;
+                        visitaAlterada.Id = idVisita;
+                        visitaAlterada.Complemento = CompDetail.Text;
+                        visitaAlterada.Observacao = ObsDetail.Text;
 
                         if (String.IsNullOrEmpty(NumDetail.Text))
                         {
-                            updateLocalPrestacao.Numero = 0;
+                            visitaAlterada.Numero = 0;
                         }
                         else
                         {
-                            updateLocalPrestacao.Numero = Convert.ToInt32(NumDetail.Text);
+                            visitaAlterada.Numero = Convert.ToInt32(NumDetail.Text);
                         }
 
-                        conn.Update(updateLocalPrestacao);
+                        conn.Update(visitaAlterada);
 
                         await Navigation.PopAsync();
                     }

@@ -117,9 +117,9 @@ namespace InfoGeoApp.Views
 
                 using (var conn = new SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    var matricula_usuario = conn.Table<Fiscal>().Where(x => x.Id_fiscal == matricula).First();
+                    var fiscalCadastrado = conn.Table<Fiscal>().Where(x => x.Id_fiscal == matricula).First();
 
-                    if (matricula_usuario.Usuario_fiscal == matricula.ToString() && matricula_usuario.Senha_fiscal == senha)
+                    if (fiscalCadastrado.Usuario_fiscal == matricula.ToString() && fiscalCadastrado.Senha_fiscal == senha)
                     {
                         return true;
                     }

@@ -119,12 +119,12 @@ namespace InfoGeoApp.Views
             {
                 using (var conn = new SQLiteConnection(App.DatabaseLocation))
                 {
-                    string sqlString = PesquisaRuaEntry.Text;
+                    string ruaPesquisada = PesquisaRuaEntry.Text;
 
-                    if (!string.IsNullOrEmpty(sqlString) && sqlString.Length >= 3)
+                    if (!string.IsNullOrEmpty(ruaPesquisada) && ruaPesquisada.Length >= 3)
                     {
                         // Remove acentuação e deixa só com letras minusculas.
-                        sqlString = RemoveDiacritics(sqlString.TrimEnd().ToLower());
+                        ruaPesquisada = RemoveDiacritics(ruaPesquisada.TrimEnd().ToLower());
 
                         HideEntrys();
                         
@@ -133,7 +133,7 @@ namespace InfoGeoApp.Views
                         //Loop para fazer filtro
                         foreach (var item in query)
                         {
-                            if (RemoveDiacritics(item.LOGNMEOFI.ToLower()).Contains(sqlString))
+                            if (RemoveDiacritics(item.LOGNMEOFI.ToLower()).Contains(ruaPesquisada))
                                 listRuas.Add(item);
                         }
 
@@ -277,11 +277,11 @@ namespace InfoGeoApp.Views
                     return;
                 }
 
-                var testeId = conn.ExecuteScalar<int>("SELECT max(Id) FROM Visita");
+                var idUltimaVisita = conn.ExecuteScalar<int>("SELECT max(Id) FROM Visita");
 
                 var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
-                    Directory = testeId.ToString(),
+                    Directory = idUltimaVisita.ToString(),
                     Name = "foto.jpg",
                     AllowCropping = true,
                     CompressionQuality = 50,
